@@ -1,7 +1,6 @@
 using Microsoft.AppMagic.Authoring.CdsService;
 using Microsoft.PowerFx.Core.Entities;
 using Microsoft.Xrm.Sdk.Metadata;
-using Microsoft.Xrm.Sdk.Metadata.Query;
 using System.Collections.Generic;
 
 namespace Microsoft.AppMagic.Authoring

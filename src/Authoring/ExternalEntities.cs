@@ -30,7 +30,7 @@ namespace Microsoft.AppMagic.Authoring
 
     internal interface IExternalOptionSetDocument
     {
-        IExternalOptionSet RegisterOrRefreshOptionSet(string invariantName, string datasetName, string entityName, string columnName, string metadataId, string optionSetName, string optionSetId, string optionSetMetadataName, string attributeTypeName, Dictionary<int, string> optionSetValues, bool isGlobal, bool isBooleanValued, List<OptionSetInfoMapping> optionSetInfoMappings = null);
+        IExternalOptionSet RegisterOrRefreshOptionSet(string invariantName, string datasetName, string entityName, string columnName, string metadataId, string optionSetName, string optionSetMetadataId, string logicalName, string optionSetTypeName, Dictionary<int, string> optionSetValues, bool isGlobal, bool isBooleanValued, List<OptionSetInfoMapping> optionSetInfoMappings = null);
     }
 
     internal static class TabularDataSourceConstants

@@ -1,8 +1,6 @@
 using Microsoft.PowerFx.Core.Utils;
 using Microsoft.Xrm.Sdk;
-using Microsoft.Xrm.Sdk.Messages;
 using Microsoft.Xrm.Sdk.Metadata;
-using Microsoft.Xrm.Sdk.Metadata.Query;
 using System;
 using System.Runtime.Serialization;
 

@@ -1,9 +1,7 @@
 using Microsoft.AppMagic.Authoring.Importers.ServiceConfig;
-using Microsoft.PowerFx.Core.Functions;
 using Microsoft.PowerFx.Core.Types;
 using Microsoft.PowerFx.Core.Utils;
 using Microsoft.Xrm.Sdk.Metadata;
-using Microsoft.Xrm.Sdk.Metadata.Query;
 
 namespace Microsoft.AppMagic.Authoring.Importers.DataDescription
 {

@@ -2,7 +2,7 @@ namespace Microsoft.AppMagic.Authoring.Importers.DataDescription
 {
     using System;
     using Microsoft.AppMagic.Authoring.DataToControls;
-    using Microsoft.AppMagic.Authoring.ExpressionDesigner;
+    using Microsoft.PowerFx.Dataverse.Parser.Importers.ServiceConfig;
     using Microsoft.PowerFx.Core.Types;
     using Microsoft.PowerFx.Dataverse.Parser.Document;
 
@@ -40,5 +40,6 @@ namespace Microsoft.AppMagic.Authoring.Importers.DataDescription
         AutoNumber = 2,
         File = 3,
         LargeImage = 4,
+        Lookup = 5,
     }
 }

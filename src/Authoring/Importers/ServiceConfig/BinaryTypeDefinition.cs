@@ -90,15 +90,15 @@ namespace Microsoft.AppMagic.Authoring.Importers.ServiceConfig
 
             switch (mediaKind.Value)
             {
-                case MediaKind.Media:
-                case MediaKind.Document:
+                case global::Microsoft.AppMagic.Authoring.Importers.ServiceConfig.MediaKind.Media:
+                case global::Microsoft.AppMagic.Authoring.Importers.ServiceConfig.MediaKind.Document:
                     return WadlDType.Media;
 
                 // None, Unsupported and any later enum member are treated as images rather than
                 // rejected.
-                case MediaKind.None:
-                case MediaKind.Image:
-                case MediaKind.Unsupported:
+                case global::Microsoft.AppMagic.Authoring.Importers.ServiceConfig.MediaKind.None:
+                case global::Microsoft.AppMagic.Authoring.Importers.ServiceConfig.MediaKind.Image:
+                case global::Microsoft.AppMagic.Authoring.Importers.ServiceConfig.MediaKind.Unsupported:
                 default:
                     return WadlDType.Image;
             }

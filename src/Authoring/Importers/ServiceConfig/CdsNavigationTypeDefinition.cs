@@ -77,28 +77,28 @@ namespace Microsoft.AppMagic.Authoring.Importers.ServiceConfig
         public string ReferencingFieldName { get; }
 
         /// <summary>
-        /// targetTableNames must hold at least one entry; with more than one, targetFieldNames must
+        /// targets must hold at least one entry; with more than one, fieldNames must
         /// be non-null and align index by index with the tables.
         /// </summary>
         public CdsNavigationTypeDefinition(
-            string parentPropertyName,
-            string[] targetTableNames,
-            List<string> targetFieldNames,
-            bool isArray,
+            string propertyName,
+            string[] targets,
+            List<string> fieldNames,
+            bool array,
             TypeFlag flags,
-            string references,
-            string referencingFieldName,
-            string referencingTableName,
+            string constraints,
+            string relationshipName,
+            string referentialEntityName,
             string schemaName)
             : base(default, flags)
         {
-            this.PropertyName = parentPropertyName;
-            this.IsArray = isArray;
-            this.TargetTableNames = targetTableNames;
-            this.TargetFieldNames = targetFieldNames;
-            this.References = references;
-            this.ReferencingFieldName = referencingFieldName;
-            this.ReferencingTableName = referencingTableName;
+            this.PropertyName = propertyName;
+            this.IsArray = array;
+            this.TargetTableNames = targets;
+            this.TargetFieldNames = fieldNames;
+            this.References = constraints;
+            this.ReferencingFieldName = relationshipName;
+            this.ReferencingTableName = referentialEntityName;
             this.SchemaName = schemaName;
 
             // Single tables are not polymorphic
@@ -106,12 +106,12 @@ namespace Microsoft.AppMagic.Authoring.Importers.ServiceConfig
             {
                 // Polymorphic type built from all targets, pairing each table with the field at
                 // the same index.
-                this.DType = DType.CreatePolymorphicType(new PolymorphicInfo(this.TargetTableNames, this.TargetFieldNames.ToArray(), parentPropertyName, isArray));
+                this.DType = DType.CreatePolymorphicType(new PolymorphicInfo(this.TargetTableNames, this.TargetFieldNames.ToArray(), propertyName, array));
             }
             else
             {
                 // An empty targets array throws here on index 0.
-                this.DType = DType.CreateExpandType(new ExpandInfo(targetTableNames[0], parentPropertyName, isArray));
+                this.DType = DType.CreateExpandType(new ExpandInfo(targets[0], propertyName, array));
             }
         }
 

@@ -11,7 +11,6 @@ namespace Microsoft.AppMagic.Authoring.Importers.ServiceConfig
     using Microsoft.PowerFx.Core.Types;
     using Microsoft.PowerFx.Core.Utils;
     using Microsoft.PowerFx.Dataverse.Parser.Importers.ServiceConfig.JsonConverters;
-    using Microsoft.PowerFx.Dataverse.ParserPrivate.Core.Document;
 
     /// <summary>
     /// Polymorphic JSON goes through the custom converter. The members marked JsonIgnore are
@@ -152,7 +151,11 @@ namespace Microsoft.AppMagic.Authoring.Importers.ServiceConfig
     {
         Image,
         Video,
-        Audio
+        Audio,
+        None,
+        Media,
+        Document,
+        Unsupported
     }
 
     /// <summary>

@@ -35,6 +35,12 @@ namespace Microsoft.AppMagic.Authoring.Importers.ServiceConfig
             }
         }
 
+        public JsonUriTypeDefinition(MediaKind? mediaKind = null, TypeFlag flags = TypeFlag.None)
+            : base(JsonPrimitiveType.String, Microsoft.AppMagic.Common.XsdXNames.AnyUriDatatype, MediaKindToDType(mediaKind), null, null, flags, null)
+        {
+            MediaKind = mediaKind;
+        }
+
         public MediaKind? MediaKind { get; }
     }
 }

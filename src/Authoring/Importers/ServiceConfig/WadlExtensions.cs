@@ -1,5 +1,4 @@
 using System;
-using Microsoft.PowerFx.Core.Functions;
 using Microsoft.PowerFx.Core.Types;
 
 namespace Microsoft.AppMagic.Authoring.Importers.ServiceConfig

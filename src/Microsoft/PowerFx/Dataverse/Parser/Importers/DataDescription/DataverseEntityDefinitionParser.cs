@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.AppMagic.Authoring;
+using Microsoft.AppMagic.Authoring.Importers;
 using Microsoft.AppMagic.Authoring.CdsService;
 using Microsoft.AppMagic.Authoring.Importers.DataDescription;
 using Microsoft.AppMagic.Authoring.Importers.ServiceConfig;
@@ -10,6 +11,7 @@ using Microsoft.PowerFx.Core.App;
 using Microsoft.PowerFx.Core.Entities;
 using Microsoft.PowerFx.Core.Localization;
 using Microsoft.PowerFx.Core.UtilityDataStructures;
+using Microsoft.PowerFx.Dataverse.Parser.Importers.ServiceConfig;
 using Microsoft.PowerFx.Dataverse.Parser.InternalUtility;
 using Microsoft.Xrm.Sdk.Metadata;
 using DateTimeBehavior = Microsoft.AppMagic.Authoring.Importers.ServiceConfig.DateTimeBehavior;
@@ -251,7 +253,7 @@ namespace Microsoft.PowerFx.Dataverse.Parser.Importers.DataDescription
             false);
 
             var attachmentColumnDefinition = new CdsAttachmentTypeDefinition(
-                attachmentTypeDefinition: new InlinedType(attachmentTypeDefinition),
+                itemTypeMetadata: new InlinedType(attachmentTypeDefinition),
                 annotationNavigationPropertyName: annotationNavigationPropertyName);
 
             // The name is wrapped in braces, "{Attachments}", which keeps this column apart from
@@ -994,7 +996,7 @@ namespace Microsoft.PowerFx.Dataverse.Parser.Importers.DataDescription
 
         private static JsonDecimalTypeDefinition ParseColumnTypeDecimalCore(AttributeMetadata attributeMetadata, decimal? minimum, decimal? maximum) => new JsonDecimalTypeDefinition(format: null, dataFormat: new DataFormat?(), minimum: minimum, maximum: maximum, defaultValue: null, flags: CreateColumnTypeFlag(attributeMetadata));
 
-        private static JsonStringTypeDefinition ParseColumnTypeStringCore(AttributeMetadata attributeMetadata, long minLength, long maxLength, DataFormat? dataFormat) => new JsonStringTypeDefinition(format: null, wadlDType: WadlDType.String, dataFormat: dataFormat, minLength: new long?(minLength), maxLength: new long?(maxLength), defaultValue: null, flags: CreateColumnTypeFlag(attributeMetadata));
+        private static JsonStringTypeDefinition ParseColumnTypeStringCore(AttributeMetadata attributeMetadata, long minLength, long maxLength, DataFormat? dataFormat) => new JsonStringTypeDefinition(xsdDatatype: null, dtype: WadlDType.String, dataFormat: dataFormat, minLength: new long?(minLength), maxLength: new long?(maxLength), defaultValue: null, flags: CreateColumnTypeFlag(attributeMetadata));
 
         private static TypeFlag CreateColumnTypeFlag(AttributeMetadata attributeMetadata)
         {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Serialization;
+using Microsoft.AppMagic.Authoring.Importers.DataDescription;
 
 
 namespace Microsoft.PowerFx.Dataverse.Parser.Importers.ServiceConfig
