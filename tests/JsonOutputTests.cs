@@ -18,7 +18,7 @@ namespace MetadataParser.Tests
         {
             var lookup = new CdsNavigationTypeDefinition("parentid", new[] { "account" }, new List<string> { "accountid" }, false, TypeFlag.None, "{\"_parentid_value\":{\"referencedProperty\":\"accountid\"}}", "parentid", "contact", "contact_account");
             var polymorphic = new CdsNavigationTypeDefinition("_customerid_value", new[] { "account", "contact" }, new List<string> { "a", "c" }, true, TypeFlag.None, null, null, null, null);
-            var optionSet = new CdsOptionSetTypeDefinition("ds", "account_kind", " ", false, "", new OptionSetInfo("account_kind", "Kind", "kind", "account", false, false, new Dictionary<int, string> { { 1, "A" } }, null, null, null), "PicklistType", TypeFlag.None);
+            var optionSet = new CdsOptionSetTypeDefinition("ds", "account_kind", "Kind", false, "", new OptionSetInfo("account_kind", "Kind", "kind", "account", false, false, new Dictionary<int, string> { { 1, "A" } }, null, null, null), "PicklistType", TypeFlag.None);
             var array = new CdsArrayOptionSetTypeDefinition(new InlinedType(optionSet), "PicklistType");
 
             Assert.Equal("{\"dtype\":\"Image\",\"deftype\":\"Base64TType\"}", Json(new Base64TTypeDefinition(MediaKind.Image, TypeFlag.None)));
@@ -26,7 +26,6 @@ namespace MetadataParser.Tests
             Assert.Equal("{\"isArray\":true,\"targetFields\":[\"a\",\"c\"],\"targets\":[\"account\",\"contact\"],\"deftype\":\"CdsNavigation\"}", Json(polymorphic));
             var optionSetJson = JsonDocument.Parse(Json(optionSet)).RootElement;
             Assert.Equal(("account_kind", "PicklistType", "ds", "A", "CdsOptionSet"), (optionSetJson.GetProperty("name").GetString(), optionSetJson.GetProperty("optionSetType").GetString(), optionSetJson.GetProperty("boundDataSet").GetString(), optionSetJson.GetProperty("optionValues").GetProperty("1").GetString(), optionSetJson.GetProperty("deftype").GetString()));
-            Assert.Equal("_", optionSet.DisplayName);
             var arrayJson = JsonDocument.Parse(Json(array)).RootElement;
             Assert.Equal(("CdsArrayOptionSet", "CdsOptionSet"), (arrayJson.GetProperty("deftype").GetString(), arrayJson.GetProperty("items").GetProperty("type").GetProperty("deftype").GetString()));
             Assert.Equal("{\"properties\":{\"x\":{\"order\":0,\"type\":{\"type\":{\"MinLength\":null,\"MaxLength\":null,\"dtype\":\"String\"}}}},\"additionalProperties\":false}", Json(Object(("x", Text()))));

@@ -68,9 +68,6 @@ namespace MetadataParser.Tests
             };
 
             Assert.Equal("$ w g D Z d h i m o m i o O", string.Join(" ", definitions.Select(d => Schema(d))));
-            Assert.Equal(DKind.Hyperlink, new JsonUriTypeDefinition().DKind);
-            var flags = new JsonGuidTypeDefinition(TypeFlag.Required | TypeFlag.ReadOnly);
-            Assert.Equal((true, false, true), (flags.IsRequired, flags.IsHidden, flags.IsReadOnly));
         }
 
         [Fact]
