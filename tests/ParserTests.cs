@@ -258,7 +258,7 @@ namespace MetadataParser.Tests
         public void ParseServiceCapabilities_ListsRequiredAndUnsortableColumnsAsJson()
         {
             var name = With(Column<StringAttributeMetadata>("name", AttributeTypeCode.String), c => c.RequiredLevel = new AttributeRequiredLevelManagedProperty { Value = AttributeRequiredLevel.SystemRequired });
-            var metadata = Table(name, Column<LookupAttributeMetadata>("parentid", AttributeTypeCode.Lookup), Column<MultiSelectPicklistAttributeMetadata>("tags", AttributeTypeCode.Virtual));
+            var metadata = Table(name, Column<LookupAttributeMetadata>("parentid", AttributeTypeCode.Lookup), Column<MultiSelectPicklistAttributeMetadata>("tags", AttributeTypeCode.Virtual), Column<ImageAttributeMetadata>("photo", AttributeTypeCode.Virtual));
             metadata.IsOfflineInMobileClient = new BooleanManagedProperty { Value = true };
 
             var capabilities = DataverseEntityDefinitionParser.ParseServiceCapabilities(metadata);
@@ -268,6 +268,7 @@ namespace MetadataParser.Tests
             var json = JsonDocument.Parse(JsonSerializer.Serialize(capabilities)).RootElement;
             Assert.Equal("[\"accountid\",\"name\"]", json.GetProperty(MetadataConstants.FilterRestrictions).GetProperty("requiredProperties").GetRawText());
             Assert.Equal("[\"parentid\",\"tags\"]", json.GetProperty(MetadataConstants.SortRestrictions).GetProperty("unsortableProperties").GetRawText());
+            Assert.Equal("[\"parentid\",\"photo\"]", json.GetProperty(MetadataConstants.FilterRestrictions).GetProperty("nonFilterableProperties").GetRawText());
             Assert.True(json.GetProperty(MetadataConstants.SelectionRestriction).GetProperty("selectable").GetBoolean());
             Assert.Equal(CdsCapabilities.FilterFunctionSupport, json.GetProperty(MetadataConstants.FilterFunctions).EnumerateArray().Select(e => e.GetString()));
             Assert.Equal(CdsCapabilities.FilterFunctionSupport.Length, json.GetProperty(MetadataConstants.FilterFunctionSupport).GetArrayLength());

@@ -364,9 +364,7 @@ namespace Microsoft.PowerFx.Dataverse.Parser.Importers.DataDescription
                 }
             }
 
-            // nonFilterableColumns is filled above but is not passed on. Only the empty
-            // nonFilterableProperties list goes into the filter restriction.
-            requiredFilters = new FilterRestriction(nonPageableProperties, nonFilterableProperties);
+            requiredFilters = new FilterRestriction(nonPageableProperties, nonFilterableColumns);
             SortRestriction sortRestriction = null;
             sortRestriction = new SortRestriction(nonSortableColumns, ascendingOnlySortColumns);
             GroupRestriction groupRestriction = null;
