@@ -89,6 +89,9 @@ namespace MetadataParser.Tests
             Assert.NotSame(info.TryGetExpandInfo("team"), clone.TryGetExpandInfo("team"));
             Assert.True(((ExpandInfo)info.TryGetExpandInfo("team")).Equals((ExpandInfo)clone.TryGetExpandInfo("team")));
             Assert.True(info.Equals(info));
+            Assert.True(info.Equals(clone));
+            Assert.True(new PolymorphicInfo(info.TargetTables, info.TargetFields, "_ownerid_value", false).Equals(new PolymorphicInfo(info.TargetTables, info.TargetFields, "_ownerid_value", false)));
+            Assert.False(info.Equals(new PolymorphicInfo(info.TargetTables, info.TargetFields, "_ownerid_value", false)));
             Assert.False(info.Equals(new PolymorphicInfo(info.TargetTables, info.TargetFields, "other", false)));
             Assert.False(info.Equals(new PolymorphicInfo(info.TargetTables, new[] { "ownerid", "ownerid", "x" }, "_ownerid_value", false)));
             Assert.False(info.Equals(null));

@@ -204,6 +204,12 @@ namespace MetadataParser.Tests
             Assert.Equal("photo_timestamp", ((LargeImageTypeDefinition)withFlags.Columns.Single(c => c.Name == "photo").Type).FullImageColumn);
             Assert.DoesNotContain(withoutFlags.Columns, c => c.Name == "contract");
             Assert.Equal("i", TypeOf(withoutFlags, "photo"));
+
+            var withoutCompanions = Table(image);
+            withoutCompanions.HasNotes = true;
+            var bare = Parse(withoutCompanions, new List<string>(), flags: new CdsFeatureFlags(true, true));
+            Assert.DoesNotContain(bare.Columns, c => c.Name == "{Attachments}");
+            Assert.Null(((LargeImageTypeDefinition)bare.Columns.Single(c => c.Name == "photo").Type).FullImageColumn);
         }
 
         [Fact]
@@ -240,18 +246,13 @@ namespace MetadataParser.Tests
             var untyped = Column<AttributeMetadata>("untyped", AttributeTypeCode.String);
             untyped.AttributeType = null;
             var unsupported = Column<AttributeMetadata>("unsupported", AttributeTypeCode.Customer, "CustomerType");
-            var notes = Table();
-            notes.HasNotes = true;
 
             var noType = Assert.Throws<ParseException>(() => Parse(Table(untyped), new List<string>()));
             var wrongType = Assert.Throws<ParseException>(() => Parse(Table(unsupported), new List<string>()));
-            var unknown = Assert.Throws<ParseException>(() => Parse(notes, new List<string>()));
 
             Assert.Equal("Could not find type for column StringType", noType.Message);
             Assert.Equal("Failed to parse column 'unsupported'", wrongType.Message);
             Assert.Equal("Unsupported Primitive Xrm type 'CustomerType' for column 'unsupported'", wrongType.InnerException.Message);
-            Assert.Equal("The table description could not be parsed.", unknown.Message);
-            Assert.IsType<ArgumentNullException>(unknown.InnerException);
         }
 
         [Fact]

@@ -121,7 +121,7 @@ namespace MetadataParser.Tests
             var missingName = ManyToOne("customerid", "account", null);
             var polymorphic = ManyToOne("customerid", "contact", "customerid_contact");
             var replaced = ManyToOne("customerid", "contact", "replaced");
-            var manyToMany = new ManyToManyRelationshipMetadata { SchemaName = "s", Entity1NavigationPropertyName = "a", Entity2NavigationPropertyName = "b", Entity2LogicalName = "lead", Entity2IntersectAttribute = "leadid" };
+            var manyToMany = new ManyToManyRelationshipMetadata { SchemaName = "s", Entity1LogicalName = "account", Entity1IntersectAttribute = "accountid", Entity1NavigationPropertyName = "a", Entity2NavigationPropertyName = "b", Entity2LogicalName = "lead", Entity2IntersectAttribute = "leadid" };
 
             var mapping = CdsNavigationUtilities.CreateRelationshipMetadataMapping(new[] { valid, polymorphic, replaced });
 
@@ -130,6 +130,9 @@ namespace MetadataParser.Tests
             Assert.False(CdsNavigationUtilities.IsValidOneToManyRelationship(missingName));
             Assert.False(CdsNavigationUtilities.IsValidOneToManyRelationship(null));
             Assert.True(CdsNavigationUtilities.IsValidManyToManyRelationship(manyToMany));
+            manyToMany.Entity1IntersectAttribute = null;
+            Assert.False(CdsNavigationUtilities.IsValidManyToManyRelationship(manyToMany));
+            manyToMany.Entity1IntersectAttribute = "accountid";
             manyToMany.Entity2IntersectAttribute = "";
             Assert.False(CdsNavigationUtilities.IsValidManyToManyRelationship(manyToMany));
             Assert.Empty(CdsNavigationUtilities.CreateRelationshipMetadataMapping(null));

@@ -57,12 +57,10 @@ namespace Microsoft.AppMagic.Authoring
                 return false;
             }
 
-            // ParentDataSource and ExpandPath must be set before comparing, or a null reference is
-            // thrown.
             return Name == other.Name &&
                         IsTable == other.IsTable &&
-                        ParentDataSource.Equals(other.ParentDataSource) &&
-                        ExpandPath.Equals(other.ExpandPath);
+                        object.Equals(ParentDataSource, other.ParentDataSource) &&
+                        object.Equals(ExpandPath, other.ExpandPath);
         }
 
         // Gets a debug string for the passed in expand info object
@@ -173,9 +171,9 @@ namespace Microsoft.AppMagic.Authoring
                 }
             }
 
-            // Dictionary.Equals compares references, so this is true only when both hold the very
-            // same dictionary instance.
-            return _expands.Equals(other._expands);
+            return _expands.Count == other._expands.Count &&
+                _expands.All(expand => other._expands.TryGetValue(expand.Key, out var otherExpand) &&
+                    (expand.Value as ExpandInfo)?.Equals(otherExpand as ExpandInfo) == true);
         }
 
         // Gets a debug string for the passed in polymorphic info object

@@ -28,6 +28,8 @@ namespace Microsoft.AppMagic.Authoring.Importers.DataDescription
                    !string.IsNullOrEmpty(relationship.Entity1NavigationPropertyName) &&
                    !string.IsNullOrEmpty(relationship.Entity2NavigationPropertyName) &&
                    !string.IsNullOrEmpty(relationship.SchemaName) &&
+                   !string.IsNullOrEmpty(relationship.Entity1LogicalName) &&
+                   !string.IsNullOrEmpty(relationship.Entity1IntersectAttribute) &&
                    !string.IsNullOrEmpty(relationship.Entity2LogicalName) &&
                    !string.IsNullOrEmpty(relationship.Entity2IntersectAttribute);
         }

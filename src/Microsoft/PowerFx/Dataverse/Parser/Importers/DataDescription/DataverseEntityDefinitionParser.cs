@@ -201,10 +201,7 @@ namespace Microsoft.PowerFx.Dataverse.Parser.Importers.DataDescription
             // silently left out.
             if (tableMetadata.HasNotes == true)
             {
-                // OneToManyRelationships is not null-checked here the way it is above. A table
-                // with notes and no relationship list throws, and that exception is wrapped as a
-                // ParseException.
-                var annotationRelationship = tableMetadata.OneToManyRelationships.FirstOrDefault(relationship => relationship.ReferencingEntity.Equals("annotation"));
+                var annotationRelationship = tableMetadata.OneToManyRelationships?.FirstOrDefault(relationship => relationship.ReferencingEntity.Equals("annotation"));
 
                 if (annotationRelationship != null && !string.IsNullOrEmpty(annotationRelationship.ReferencingEntityNavigationPropertyName))
                 {
@@ -310,9 +307,7 @@ namespace Microsoft.PowerFx.Dataverse.Parser.Importers.DataDescription
             true,
             false);
 
-            // The companion is the BigInt attribute that shares this image's AttributeOf. If there
-            // is none, the LogicalName read two lines below throws a NullReferenceException, which
-            // ParseTable then wraps.
+            // The companion is the BigInt attribute that shares this image's AttributeOf.
             var imageFullAttributes = attributes.FirstOrDefault(attr => attr.AttributeOf == imageAttribute.AttributeOf && attr.AttributeType == AttributeTypeCode.BigInt);
             var largeImageColumnType = new LargeImageTypeDefinition(
                 new InlinedType(imageTypeDefinition),
@@ -321,7 +316,7 @@ namespace Microsoft.PowerFx.Dataverse.Parser.Importers.DataDescription
                 dataSourceName,
                 imageAttribute.EntityLogicalName,
                 new[] { primaryKeyColumn },
-                imageFullAttributes.LogicalName,
+                imageFullAttributes?.LogicalName,
                 imageAttribute.MaxSizeInKB ?? 0);
 
             return new CdsColumnDefinition(imageAttribute.LogicalName, imageAttribute.DisplayName?.UserLocalizedLabel?.Label ?? imageAttribute.SchemaName, largeImageColumnType, null, CdsColumnType.LargeImage, false, new AttributeTypeCode?(imageAttribute.AttributeType.Value), null, imageAttribute.SchemaName, null, false);
