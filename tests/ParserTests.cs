@@ -188,9 +188,9 @@ namespace MetadataParser.Tests
         {
             var file = Column<FileAttributeMetadata>("contract", AttributeTypeCode.Virtual, "FileType");
             var fileName = With(Column<StringAttributeMetadata>("contract_name", AttributeTypeCode.String), c => c.AttributeOf = "contract");
-            var image = With(Column<ImageAttributeMetadata>("photo", AttributeTypeCode.Virtual, "ImageType"), c => c.AttributeOf = "photoid");
-            var imageFull = With(Column<BigIntAttributeMetadata>("photo_timestamp", AttributeTypeCode.BigInt), c => c.AttributeOf = "photoid");
-            var metadata = Table(file, fileName, image, imageFull);
+            var image = Column<ImageAttributeMetadata>("photo", AttributeTypeCode.Virtual, "ImageType");
+            var imageFull = With(Column<BigIntAttributeMetadata>("photo_timestamp", AttributeTypeCode.BigInt), c => c.AttributeOf = "photo");
+            var metadata = Table(file, fileName, image, Column<BigIntAttributeMetadata>("versionnumber", AttributeTypeCode.BigInt), imageFull);
             metadata.HasNotes = true;
             metadata.OneToManyRelationships = new[] { new OneToManyRelationshipMetadata { ReferencingEntity = "annotation", ReferencingEntityNavigationPropertyName = "objectid_account" } };
 

@@ -307,8 +307,8 @@ namespace Microsoft.PowerFx.Dataverse.Parser.Importers.DataDescription
             true,
             false);
 
-            // The companion is the BigInt attribute that shares this image's AttributeOf.
-            var imageFullAttributes = attributes.FirstOrDefault(attr => attr.AttributeOf == imageAttribute.AttributeOf && attr.AttributeType == AttributeTypeCode.BigInt);
+            // The companion is the BigInt attribute whose AttributeOf is this image.
+            var imageFullAttributes = attributes.FirstOrDefault(attr => attr.AttributeOf == imageAttribute.LogicalName && attr.AttributeType == AttributeTypeCode.BigInt);
             var largeImageColumnType = new LargeImageTypeDefinition(
                 new InlinedType(imageTypeDefinition),
                 TypeFlag.None,
