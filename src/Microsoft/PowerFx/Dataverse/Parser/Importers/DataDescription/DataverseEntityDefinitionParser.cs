@@ -286,7 +286,7 @@ namespace Microsoft.PowerFx.Dataverse.Parser.Importers.DataDescription
                 attributes.FirstOrDefault(attr => attr.AttributeOf == fileAttribute.LogicalName)?.LogicalName,
                 fileAttribute.MaxSizeInKB ?? 0);
 
-            return new CdsColumnDefinition(fileAttribute.LogicalName, fileAttribute.DisplayName?.UserLocalizedLabel?.Label ?? fileAttribute.SchemaName, fileColumnType, null, CdsColumnType.File, false, new AttributeTypeCode?(fileAttribute.AttributeType.Value), null, fileAttribute.SchemaName, null, false);
+            return new CdsColumnDefinition(fileAttribute.LogicalName, fileAttribute.DisplayName?.UserLocalizedLabel?.Label ?? fileAttribute.SchemaName, fileColumnType, null, CdsColumnType.File, false, fileAttribute.AttributeType.Value, null, fileAttribute.SchemaName, null, false);
         }
 
         private static CdsColumnDefinition GenerateLargeImageColumn(ImageAttributeMetadata imageAttribute, AttributeMetadata[] attributes, string dataSourceName, string primaryKeyColumn)
@@ -308,7 +308,7 @@ namespace Microsoft.PowerFx.Dataverse.Parser.Importers.DataDescription
             false);
 
             // The companion is the BigInt attribute whose AttributeOf is this image.
-            var imageFullAttributes = attributes.FirstOrDefault(attr => attr.AttributeOf == imageAttribute.LogicalName && attr.AttributeType == AttributeTypeCode.BigInt);
+            var imageFullAttribute = attributes.FirstOrDefault(attr => attr.AttributeOf == imageAttribute.LogicalName && attr.AttributeType == AttributeTypeCode.BigInt);
             var largeImageColumnType = new LargeImageTypeDefinition(
                 new InlinedType(imageTypeDefinition),
                 TypeFlag.None,
@@ -316,10 +316,10 @@ namespace Microsoft.PowerFx.Dataverse.Parser.Importers.DataDescription
                 dataSourceName,
                 imageAttribute.EntityLogicalName,
                 new[] { primaryKeyColumn },
-                imageFullAttributes?.LogicalName,
+                imageFullAttribute?.LogicalName,
                 imageAttribute.MaxSizeInKB ?? 0);
 
-            return new CdsColumnDefinition(imageAttribute.LogicalName, imageAttribute.DisplayName?.UserLocalizedLabel?.Label ?? imageAttribute.SchemaName, largeImageColumnType, null, CdsColumnType.LargeImage, false, new AttributeTypeCode?(imageAttribute.AttributeType.Value), null, imageAttribute.SchemaName, null, false);
+            return new CdsColumnDefinition(imageAttribute.LogicalName, imageAttribute.DisplayName?.UserLocalizedLabel?.Label ?? imageAttribute.SchemaName, largeImageColumnType, null, CdsColumnType.LargeImage, false, imageAttribute.AttributeType.Value, null, imageAttribute.SchemaName, null, false);
         }
 
         /// <summary>
@@ -329,9 +329,7 @@ namespace Microsoft.PowerFx.Dataverse.Parser.Importers.DataDescription
         /// </summary>
         public static ServiceCapabilities ParseServiceCapabilities(CdsEntityMetadata tableMetadata)
         {
-            FilterRestriction requiredFilters = null;
             var nonPageableProperties = new List<string>();
-            var nonFilterableProperties = new List<string>();
             var nonFilterableColumns = new List<string>();
             var nonSortableColumns = new List<string>();
             var ascendingOnlySortColumns = new List<string>();
@@ -359,21 +357,16 @@ namespace Microsoft.PowerFx.Dataverse.Parser.Importers.DataDescription
                 }
             }
 
-            requiredFilters = new FilterRestriction(nonPageableProperties, nonFilterableColumns);
-            SortRestriction sortRestriction = null;
-            sortRestriction = new SortRestriction(nonSortableColumns, ascendingOnlySortColumns);
+            var filterRestriction = new FilterRestriction(nonPageableProperties, nonFilterableColumns);
+            var sortRestriction = new SortRestriction(nonSortableColumns, ascendingOnlySortColumns);
             GroupRestriction groupRestriction = null;
-            SelectionRestriction selectionRestriction = new SelectionRestriction(true);
-            string[] filterFunctionSupport = CdsCapabilities.FilterFunctionSupport;
-            string[] filterFunctionSupport2 = CdsCapabilities.FilterFunctionSupport;
-            string[] odataOptionstSupport = null;
-            bool? index = true;
-            PagingCapabilities pagingRestriction = new PagingCapabilities(true, odataOptionstSupport);
+            var selectionRestriction = new SelectionRestriction(CdsCapabilities.Selectable);
+            var pagingRestriction = new PagingCapabilities(CdsCapabilities.IsOnlyServerPagable, serverPagingOptions: null);
 
             // A missing IsOfflineInMobileClient value counts as false.
             var isOfflineInMobileClientValue = tableMetadata?.IsOfflineInMobileClient?.Value == true;
 
-            return new ServiceCapabilities(sortRestriction, requiredFilters, selectionRestriction, groupRestriction, filterFunctionSupport, filterFunctionSupport2, pagingRestriction, index.Value, 4, isOfflineInMobileClientValue);
+            return new ServiceCapabilities(sortRestriction, filterRestriction, selectionRestriction, groupRestriction, CdsCapabilities.FilterFunctionSupport, CdsCapabilities.FilterFunctionSupport, pagingRestriction, CdsCapabilities.SupportsRecordPermission, 4, isOfflineInMobileClientValue);
         }
 
         private static CdsColumnDefinition ParseManyToOneLookupColumn(LookupAttributeMetadata attributeMetadata, Dictionary<string, OneToManyRelationshipMetadata> relationshipMetadata, List<string> errorContainer, IDisplayNameProvider tableDisplayNames, BidirectionalDictionary<string, string> columnDisplayNameMap)
@@ -386,7 +379,7 @@ namespace Microsoft.PowerFx.Dataverse.Parser.Importers.DataDescription
             }
 
             var columnDisplayName = attributeMetadata.DisplayName?.UserLocalizedLabel?.Label ?? attributeMetadata.SchemaName;
-            var annotationAnnotation = new List<string>();
+            var navigationPropertyNames = new List<string>();
 
             foreach (var target in attributeMetadata.Targets)
             {
@@ -404,8 +397,8 @@ namespace Microsoft.PowerFx.Dataverse.Parser.Importers.DataDescription
                             return null;
                         }
 
-                        annotationAnnotation.Add(relationship.ReferencingEntityNavigationPropertyName);
-                        annotationAnnotation.Add(relationship.ReferencingEntityNavigationPropertyName);
+                        navigationPropertyNames.Add(relationship.ReferencingEntityNavigationPropertyName);
+                        navigationPropertyNames.Add(relationship.ReferencingEntityNavigationPropertyName);
                         break;
                     }
 
@@ -415,7 +408,7 @@ namespace Microsoft.PowerFx.Dataverse.Parser.Importers.DataDescription
 
                 var currentRelationship = relationshipMetadata[target];
 
-                if (!CdsNavigationUtilities.IsValidOneToManyRelationship(relationshipMetadata[target]))
+                if (!CdsNavigationUtilities.IsValidOneToManyRelationship(currentRelationship))
                 {
                     errorContainer.Add($"Relationship {currentRelationship.SchemaName} has invalid metadata.");
                     return null;
@@ -441,7 +434,7 @@ namespace Microsoft.PowerFx.Dataverse.Parser.Importers.DataDescription
                 // For polymorphic lookups this list runs parallel to Targets: the i-th entry is
                 // the navigation property for the i-th target. It becomes the field names of the
                 // polymorphic type.
-                annotationAnnotation.Add(currentRelationship.ReferencingEntityNavigationPropertyName);
+                navigationPropertyNames.Add(currentRelationship.ReferencingEntityNavigationPropertyName);
             }
 
             IJsonDataTypeDefinition syntaxType = null;
@@ -467,13 +460,13 @@ namespace Microsoft.PowerFx.Dataverse.Parser.Importers.DataDescription
                 // relationship as its first entry.
                 var relationship = relationshipMetadata.First().Value;
 
-                lookupFieldName = relationshipMetadata.First().Value.ReferencingEntityNavigationPropertyName;
+                lookupFieldName = relationship.ReferencingEntityNavigationPropertyName;
                 syntaxType = ParseColumnTypeNavigation(relationship, attributeMetadata.Targets, flags, false);
             }
             else
             {
                 lookupFieldName = $"_{attributeMetadata.LogicalName}_value";
-                syntaxType = ParseColumnTypePolymorphic(lookupFieldName, attributeMetadata.Targets, annotationAnnotation, flags);
+                syntaxType = ParseColumnTypePolymorphic(lookupFieldName, attributeMetadata.Targets, navigationPropertyNames, flags);
             }
 
             if (syntaxType == null)
@@ -481,7 +474,7 @@ namespace Microsoft.PowerFx.Dataverse.Parser.Importers.DataDescription
                 return null;
             }
 
-            return new CdsColumnDefinition(lookupFieldName, columnDisplayName, syntaxType, modificationRestriction, CdsColumnType.Lookup, attributeMetadata.IsCalculated(), new AttributeTypeCode?(attributeMetadata.AttributeType.Value), attributeMetadata.LogicalName, attributeMetadata.SchemaName, null, attributeMetadata.IsLogical.GetValueOrDefault());
+            return new CdsColumnDefinition(lookupFieldName, columnDisplayName, syntaxType, modificationRestriction, CdsColumnType.Lookup, attributeMetadata.IsCalculated(), attributeMetadata.AttributeType.Value, attributeMetadata.LogicalName, attributeMetadata.SchemaName, null, attributeMetadata.IsLogical.GetValueOrDefault());
         }
 
         private static ColumnModificationRestrictions GetColumnModificationRestriction(bool isKey, AttributeMetadata attributeMetadata)
@@ -610,7 +603,7 @@ namespace Microsoft.PowerFx.Dataverse.Parser.Importers.DataDescription
                           modificationRestriction: modificationRestriction,
                           (attributeMetadata.AttributeType == AttributeTypeCode.String && !string.IsNullOrEmpty(attributeMetadata.AutoNumberFormat)) ? CdsColumnType.AutoNumber : CdsColumnType.None,
                           attributeMetadata.IsCalculated(),
-                          new AttributeTypeCode?(attributeMetadata.AttributeType.Value),
+                          attributeMetadata.AttributeType.Value,
                           null,
                           attributeMetadata.SchemaName,
                           format: dataFormat,
@@ -629,7 +622,7 @@ namespace Microsoft.PowerFx.Dataverse.Parser.Importers.DataDescription
                 type: type,
                 modificationRestriction: modificationRestriction,
                 attributeMetadata.IsCalculated(),
-                new AttributeTypeCode?(attributeMetadata.AttributeType.Value),
+                attributeMetadata.AttributeType.Value,
                 null,
                 attributeMetadata.SchemaName,
                 attributeMetadata.IsLogical.GetValueOrDefault());
@@ -850,7 +843,7 @@ namespace Microsoft.PowerFx.Dataverse.Parser.Importers.DataDescription
         /// precise bounds can lose precision.
         /// </summary>
         private static JsonNumberTypeDefinition ParseColumnTypeNumber(DecimalAttributeMetadata attributeMetadata) =>
-            ParseColumnTypeNumberCore(attributeMetadata, minimum: attributeMetadata.MinValue.HasValue ? Convert.ToDouble(attributeMetadata.MinValue) : new double?(), maximum: attributeMetadata.MaxValue.HasValue ? Convert.ToDouble(attributeMetadata.MaxValue) : new double?());
+            ParseColumnTypeNumberCore(attributeMetadata, minimum: attributeMetadata.MinValue.HasValue ? Convert.ToDouble(attributeMetadata.MinValue) : null, maximum: attributeMetadata.MaxValue.HasValue ? Convert.ToDouble(attributeMetadata.MaxValue) : null);
 
         private static JsonNumberTypeDefinition ParseColumnTypeNumber(DoubleAttributeMetadata attributeMetadata) => ParseColumnTypeNumberCore(attributeMetadata, minimum: attributeMetadata.MinValue, maximum: attributeMetadata.MaxValue);
 
@@ -864,7 +857,7 @@ namespace Microsoft.PowerFx.Dataverse.Parser.Importers.DataDescription
 
         private static JsonDecimalTypeDefinition ParseColumnTypeDecimal(DecimalAttributeMetadata attributeMetadata) => ParseColumnTypeDecimalCore(attributeMetadata, minimum: attributeMetadata.MinValue, maximum: attributeMetadata.MaxValue);
 
-        private static JsonDecimalTypeDefinition ParseColumnTypeDecimal(MoneyAttributeMetadata attributeMetadata) => ParseColumnTypeDecimalCore(attributeMetadata, minimum: attributeMetadata.MinValue.HasValue ? Convert.ToDecimal(attributeMetadata.MinValue) : new decimal?(), maximum: attributeMetadata.MaxValue.HasValue ? Convert.ToDecimal(attributeMetadata.MaxValue) : new decimal?());
+        private static JsonDecimalTypeDefinition ParseColumnTypeDecimal(MoneyAttributeMetadata attributeMetadata) => ParseColumnTypeDecimalCore(attributeMetadata, minimum: attributeMetadata.MinValue.HasValue ? Convert.ToDecimal(attributeMetadata.MinValue) : null, maximum: attributeMetadata.MaxValue.HasValue ? Convert.ToDecimal(attributeMetadata.MaxValue) : null);
 
         private static JsonDecimalTypeDefinition ParseColumnTypeDecimal(IntegerAttributeMetadata attributeMetadata) => ParseColumnTypeDecimalCore(attributeMetadata, minimum: attributeMetadata.MinValue, maximum: attributeMetadata.MaxValue);
 
@@ -876,16 +869,16 @@ namespace Microsoft.PowerFx.Dataverse.Parser.Importers.DataDescription
                 case StringFormat.Url:
                     return new JsonUriTypeDefinition(flags: CreateColumnTypeFlag(attributeMetadata));
                 case StringFormat.Email:
-                    dataFormat = new DataFormat?(DataFormat.Email);
+                    dataFormat = DataFormat.Email;
                     break;
                 case StringFormat.TextArea:
-                    dataFormat = new DataFormat?(DataFormat.MultilineText);
+                    dataFormat = DataFormat.MultilineText;
                     break;
                 case StringFormat.Phone:
-                    dataFormat = new DataFormat?(DataFormat.Text);
+                    dataFormat = DataFormat.Text;
                     break;
                 default:
-                    dataFormat = new DataFormat?();
+                    dataFormat = null;
                     break;
             }
 
@@ -898,7 +891,7 @@ namespace Microsoft.PowerFx.Dataverse.Parser.Importers.DataDescription
         /// Without a MaxLength, memo text defaults to at most 1048576 characters, which is 1024 ×
         /// 1024.
         /// </summary>
-        private static JsonStringTypeDefinition ParseColumnTypeString(MemoAttributeMetadata attributeMetadata) => ParseColumnTypeStringCore(attributeMetadata, 0L, attributeMetadata.MaxLength ?? 1048576, new DataFormat?(DataFormat.MultilineText));
+        private static JsonStringTypeDefinition ParseColumnTypeString(MemoAttributeMetadata attributeMetadata) => ParseColumnTypeStringCore(attributeMetadata, 0L, attributeMetadata.MaxLength ?? 1048576, DataFormat.MultilineText);
 
         private static CdsNavigationTypeDefinition ParseColumnTypeNavigation(ManyToManyRelationshipMetadata relationshipMetadata, string baseTableLogicalName, TypeFlag flags, List<string> errorContainer)
         {
@@ -985,11 +978,11 @@ namespace Microsoft.PowerFx.Dataverse.Parser.Importers.DataDescription
             referentialEntityName: null,
             schemaName: null);
 
-        private static JsonNumberTypeDefinition ParseColumnTypeNumberCore(AttributeMetadata attributeMetadata, double? minimum, double? maximum, WadlDType wadlDType = WadlDType.Number) => new JsonNumberTypeDefinition(format: null, wadlDType: wadlDType, dataFormat: new DataFormat?(), minimum: minimum, maximum: maximum, defaultValue: null, flags: CreateColumnTypeFlag(attributeMetadata));
+        private static JsonNumberTypeDefinition ParseColumnTypeNumberCore(AttributeMetadata attributeMetadata, double? minimum, double? maximum, WadlDType wadlDType = WadlDType.Number) => new JsonNumberTypeDefinition(format: null, wadlDType: wadlDType, dataFormat: null, minimum: minimum, maximum: maximum, defaultValue: null, flags: CreateColumnTypeFlag(attributeMetadata));
 
-        private static JsonDecimalTypeDefinition ParseColumnTypeDecimalCore(AttributeMetadata attributeMetadata, decimal? minimum, decimal? maximum) => new JsonDecimalTypeDefinition(format: null, dataFormat: new DataFormat?(), minimum: minimum, maximum: maximum, defaultValue: null, flags: CreateColumnTypeFlag(attributeMetadata));
+        private static JsonDecimalTypeDefinition ParseColumnTypeDecimalCore(AttributeMetadata attributeMetadata, decimal? minimum, decimal? maximum) => new JsonDecimalTypeDefinition(format: null, dataFormat: null, minimum: minimum, maximum: maximum, defaultValue: null, flags: CreateColumnTypeFlag(attributeMetadata));
 
-        private static JsonStringTypeDefinition ParseColumnTypeStringCore(AttributeMetadata attributeMetadata, long minLength, long maxLength, DataFormat? dataFormat) => new JsonStringTypeDefinition(xsdDatatype: null, dtype: WadlDType.String, dataFormat: dataFormat, minLength: new long?(minLength), maxLength: new long?(maxLength), defaultValue: null, flags: CreateColumnTypeFlag(attributeMetadata));
+        private static JsonStringTypeDefinition ParseColumnTypeStringCore(AttributeMetadata attributeMetadata, long minLength, long maxLength, DataFormat? dataFormat) => new JsonStringTypeDefinition(xsdDatatype: null, dtype: WadlDType.String, dataFormat: dataFormat, minLength: minLength, maxLength: maxLength, defaultValue: null, flags: CreateColumnTypeFlag(attributeMetadata));
 
         private static TypeFlag CreateColumnTypeFlag(AttributeMetadata attributeMetadata)
         {
