@@ -57,7 +57,7 @@ namespace Microsoft.AppMagic.Authoring.Importers.ServiceConfig
     {
         /// <summary>
         /// Returns false when no value type exists at the pointer. For the root pointer, this type
-        /// itself is presumably the answer.
+        /// itself is the answer.
         /// </summary>
         bool TryGetValueTypeAt(JsonPointer pointer, out IServiceRuntimeDataType valueType);
 

@@ -12,8 +12,7 @@ namespace Microsoft.AppMagic.Authoring.Importers.ServiceConfig
         public WadlDType WadlDType { get; private set; }
 
         /// <summary>
-        /// This array lists the same kinds as the singleton table, but the shown code never reads
-        /// it.
+        /// This array lists the same kinds as the singleton table, but nothing reads it.
         /// </summary>
         private static readonly WadlDType[] PrimitiveDTypes =
         {
