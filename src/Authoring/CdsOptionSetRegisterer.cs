@@ -138,23 +138,18 @@ namespace Microsoft.AppMagic.Authoring
 
             // Local sets use the column label or, failing that, the schema name; global sets use
             // the option set's own label, which the check above guarantees is present.
-            var oipsDisplayName = !isGlobal ? metadata.DisplayName?.UserLocalizedLabel?.Label ?? schemaName : optionSetMetadata.DisplayName!.UserLocalizedLabel!.Label!;
-            var oipsLogicalName = metadataId;
-            var oipsTypeName = metadata.AttributeTypeName.Value;
-            var oipsDataSourceName = datasetName;
-            var eipTableLogicalName = entityName;
-            var eipColumnName = columnName;
+            var optionSetDisplayName = !isGlobal ? metadata.DisplayName?.UserLocalizedLabel?.Label ?? schemaName : optionSetMetadata.DisplayName!.UserLocalizedLabel!.Label!;
 
             optionSet = document.RegisterOrRefreshOptionSet(
                 name,
-                oipsDataSourceName,
-                eipTableLogicalName,
-                eipColumnName,
+                datasetName,
+                entityName,
+                columnName,
                 metadataId,
-                oipsDisplayName,
+                optionSetDisplayName,
                 optionSetMetadataId: optionSetMetadata.MetadataId!.ToString()!,
                 logicalName: optionSetMetadata.Name, // Global option sets still have a Name (eg. cr406_picklist1)
-                optionSetTypeName: oipsTypeName,
+                optionSetTypeName: metadata.AttributeTypeName.Value,
                 optionSetValues,
                 isGlobal,
                 isBooleanValued,

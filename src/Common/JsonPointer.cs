@@ -173,8 +173,7 @@ namespace Microsoft.AppMagic.Common
                 return false;
             }
 
-            var thisAsJsonPtr = this;
-            return thisAsJsonPtr.Equals((JsonPointer)obj);
+            return Equals((JsonPointer)obj);
         }
 
         /// <inheritdoc/>

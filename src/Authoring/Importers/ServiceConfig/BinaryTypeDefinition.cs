@@ -55,8 +55,7 @@ namespace Microsoft.AppMagic.Authoring.Importers.ServiceConfig
         {
             // The runtime type is a primitive keyed only by DType, so two definitions with the
             // same dtype but different media kinds yield the same runtime type.
-            var primitiveType = RuntimePrimitiveType.Get(DType);
-            return primitiveType;
+            return RuntimePrimitiveType.Get(DType);
         }
     }
 

@@ -44,7 +44,7 @@ namespace Microsoft.AppMagic.Authoring.Importers.ServiceConfig
             this.Description = description;
             // The display name is passed through DName.MakeValid, so it can differ from the label
             // that was given.
-            this.DisplayName = (string)DName.MakeValid(displayName, out _);
+            this.DisplayName = DName.MakeValid(displayName, out _);
             this.OptionSetType = optionSetType;
 
             DType = DType.CreateOptionSetValueType(relatedOptionSet);

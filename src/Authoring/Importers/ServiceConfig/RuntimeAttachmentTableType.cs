@@ -18,7 +18,7 @@ namespace Microsoft.AppMagic.Authoring.Importers.ServiceConfig
             // line throws an invalid cast exception.
             var valueType = valueTypeDef.GetRuntimeType();
 
-            return new RuntimeAttachmentTableType((RuntimeRecordType)valueTypeDef.GetRuntimeType());
+            return new RuntimeAttachmentTableType((RuntimeRecordType)valueType);
         }
 
         public override DTypeInfo ComputeDType(int maxSchemaDepth, bool useLazyLoading = false)

@@ -89,7 +89,6 @@ namespace Microsoft.AppMagic.Authoring.Importers.ServiceConfig
             // A token that names no column makes the lookup fail, and valueType is set to null.
             if (_columns.TryGetValue(nextRefToken, out columnInfo))
             {
-                var runtimeType = columnInfo.RuntimeType;
                 return columnInfo.RuntimeType.TryGetValueTypeAt(tailPointer, out valueType);
             }
 

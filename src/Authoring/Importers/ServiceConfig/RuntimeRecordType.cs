@@ -138,9 +138,9 @@ namespace Microsoft.AppMagic.Authoring.Importers.ServiceConfig
         public DTypeInfo ComputeLazyDType()
         {
             return new DTypeInfo(
-                ((FormulaType)new LazyRuntimeRecordType(
+                new LazyRuntimeRecordType(
                     lazyRecordId,
-                    this._columns, this.FieldTypeGetter))._type, false);
+                    this._columns, this.FieldTypeGetter)._type, false);
         }
 
         /// <summary>
@@ -186,7 +186,6 @@ namespace Microsoft.AppMagic.Authoring.Importers.ServiceConfig
             // An unknown column name fails the lookup, and valueType is set to null.
             if (_columns.TryGetValue(nextRefToken, out columnInfo))
             {
-                var runtimeType = columnInfo.RuntimeType;
                 return columnInfo.RuntimeType.TryGetValueTypeAt(tailPointer, out valueType);
             }
 

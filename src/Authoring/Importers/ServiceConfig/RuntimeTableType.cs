@@ -72,10 +72,9 @@ namespace Microsoft.AppMagic.Authoring.Importers.ServiceConfig
         public virtual DTypeInfo ComputeLazyDType()
         {
             return new DTypeInfo(
-                ((FormulaType)
-                    new LazyRuntimeRecordType(
-                        this.lazyRecordId,
-                        this._recordType.GetColumnList(), this._recordType.FieldTypeGetter).ToTable())._type, false);
+                new LazyRuntimeRecordType(
+                    this.lazyRecordId,
+                    this._recordType.GetColumnList(), this._recordType.FieldTypeGetter).ToTable()._type, false);
         }
 
         public bool TryGetValueTypeAt(JsonPointer pointer, out IServiceRuntimeDataType valueType)
