@@ -12,10 +12,9 @@ namespace Microsoft.AppMagic.Common
         public const string NamespaceUri = "http://www.w3.org/2001/XMLSchema";
 
         /// <summary>
-        /// Must stay equal to NamespaceUri, because IsXsdDatatype compares namespaces against this
-        /// value.
+        /// Built from NamespaceUri; IsXsdDatatype compares namespaces against this value.
         /// </summary>
-        public static readonly XNamespace Namespace = XNamespace.Get("http://www.w3.org/2001/XMLSchema");
+        public static readonly XNamespace Namespace = XNamespace.Get(NamespaceUri);
 
         /// <summary>
         /// Has no namespace, so it matches an unqualified "id" attribute and not an XSD-qualified

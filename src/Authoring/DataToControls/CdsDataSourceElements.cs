@@ -93,7 +93,7 @@ namespace Microsoft.AppMagic.Authoring.DataToControls
             // enumeration order.
             foreach (var column in columns)
             {
-                if (column.IsKey && column.Name != "57dfb1b5-7d79-4046-a4da-fd831d5befe1-KeyId")
+                if (column.IsKey && column.Name != DefinitionConstants.TempReadOnlyTableKeyId)
                 {
                     keyColumnNames.Add(column.Name);
                 }
