@@ -87,8 +87,8 @@ namespace Microsoft.AppMagic.Authoring.Importers.ServiceConfig
             bool array,
             TypeFlag flags,
             string constraints,
-            string relationshipName,
-            string referentialEntityName,
+            string referencingFieldName,
+            string referencingTableName,
             string schemaName)
             : base(default, flags)
         {
@@ -97,8 +97,8 @@ namespace Microsoft.AppMagic.Authoring.Importers.ServiceConfig
             this.TargetTableNames = targets;
             this.TargetFieldNames = fieldNames;
             this.References = constraints;
-            this.ReferencingFieldName = relationshipName;
-            this.ReferencingTableName = referentialEntityName;
+            this.ReferencingFieldName = referencingFieldName;
+            this.ReferencingTableName = referencingTableName;
             this.SchemaName = schemaName;
 
             // Single tables are not polymorphic

@@ -933,8 +933,8 @@ namespace Microsoft.PowerFx.Dataverse.Parser.Importers.DataDescription
                 array: true,
                 flags: flags,
                 constraints: CdsNavigationUtilities.GenerateReferentialConstraintsObject(localColumnName, remoteColumnName),
-                relationshipName: localColumnName,
-                referentialEntityName: localTableName,
+                referencingFieldName: localColumnName,
+                referencingTableName: localTableName,
                 schemaName: relationshipMetadata.SchemaName);
         }
 
@@ -957,14 +957,14 @@ namespace Microsoft.PowerFx.Dataverse.Parser.Importers.DataDescription
                 array: isArray,
                 flags: flags,
                 constraints: CdsNavigationUtilities.GenerateReferentialConstraintsObject(referencingAttribute, referencedAttribute),
-                relationshipName: referencingAttribute,
-                referentialEntityName: relationshipMetadata.ReferencingEntity,
+                referencingFieldName: referencingAttribute,
+                referencingTableName: relationshipMetadata.ReferencingEntity,
                 schemaName: relationshipMetadata.SchemaName);
         }
 
         /// <summary>
-        /// Polymorphic lookups have no single relationship. Constraints, the relationship name and
-        /// the referential entity are therefore null, and the per-target navigation names go in
+        /// Polymorphic lookups have no single relationship. Constraints, the referencing field and
+        /// the referencing table are therefore null, and the per-target navigation names go in
         /// fieldNames instead.
         /// </summary>
         private static CdsNavigationTypeDefinition ParseColumnTypePolymorphic(string propName, string[] targets, List<string> fieldNames, TypeFlag flags) => new CdsNavigationTypeDefinition(
@@ -974,8 +974,8 @@ namespace Microsoft.PowerFx.Dataverse.Parser.Importers.DataDescription
             array: false,
             flags: flags,
             constraints: null,
-            relationshipName: null,
-            referentialEntityName: null,
+            referencingFieldName: null,
+            referencingTableName: null,
             schemaName: null);
 
         private static JsonNumberTypeDefinition ParseColumnTypeNumberCore(AttributeMetadata attributeMetadata, double? minimum, double? maximum, WadlDType wadlDType = WadlDType.Number) => new JsonNumberTypeDefinition(format: null, wadlDType: wadlDType, dataFormat: null, minimum: minimum, maximum: maximum, defaultValue: null, flags: CreateColumnTypeFlag(attributeMetadata));
