@@ -528,10 +528,10 @@ namespace Microsoft.PowerFx.Dataverse.Parser.Importers.DataDescription
             // self-relationship, where both entities match, Entity1 always wins.
             var columnName = baseTableLogicalName == relationshipMetadata.Entity1LogicalName ? relationshipMetadata.Entity1NavigationPropertyName : relationshipMetadata.Entity2NavigationPropertyName;
             var relatedEntity = baseTableLogicalName == relationshipMetadata.Entity1LogicalName ? relationshipMetadata.Entity2LogicalName : relationshipMetadata.Entity1LogicalName;
-            var referencedEntityName = ParseDisplayNameForRelation(tableDisplayNames, relatedEntity, columnName, columnDisplayNameMap);
+            var columnDisplayName = ParseDisplayNameForRelation(tableDisplayNames, relatedEntity, columnName, columnDisplayNameMap);
             // A many-to-many column needs a display name from either the related table or the
             // column map. Without one it is reported and dropped.
-            if (string.IsNullOrWhiteSpace(referencedEntityName))
+            if (string.IsNullOrWhiteSpace(columnDisplayName))
             {
                 errorContainer.Add($"ManyToMany relationship {relationshipMetadata.SchemaName} has invalid target entity {relatedEntity}");
                 return null;
@@ -544,7 +544,7 @@ namespace Microsoft.PowerFx.Dataverse.Parser.Importers.DataDescription
                 return null;
             }
 
-            return new CdsColumnDefinition(columnName, referencedEntityName, syntaxType, null, CdsColumnType.Navigation, false, null, null, null, null, false);
+            return new CdsColumnDefinition(columnName, columnDisplayName, syntaxType, null, CdsColumnType.Navigation, false, null, null, null, null, false);
         }
 
         /// <summary>
